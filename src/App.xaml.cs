@@ -50,9 +50,9 @@ namespace DocRename
             try
             {
                 string errorMsg = e.ExceptionObject.Message + e.ExceptionObject.StackTrace;
-                // Double quotes and CRLF are replaced so the message fits inside the double-quoted
+                // Double quotes and line breaks are replaced so the message fits inside the double-quoted
                 // JavaScript string below.
-                errorMsg = errorMsg.Replace('"', '\'').Replace("\r\n", @"\n");
+                errorMsg = errorMsg.Replace('"', '\'').Replace(Environment.NewLine, @"\n");
 
                 System.Windows.Browser.HtmlPage.Window.Eval("throw new Error(\"Unhandled Error in Silverlight Application " + errorMsg + "\");");
             }
