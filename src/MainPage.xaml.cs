@@ -57,8 +57,8 @@ namespace DocRename
                     sb.AppendLine();
                 }
                 // The success callback runs off the UI thread, so the text box is set through the
-                // Dispatcher; the failure callback discards any server error.
-                context.ExecuteQueryAsync((o, args) => Dispatcher.BeginInvoke(() => textBox3.Text = sb.ToString()), (o, args) => { });
+                // Dispatcher, as is the failure callback's message.
+                context.ExecuteQueryAsync((o, args) => Dispatcher.BeginInvoke(() => textBox3.Text = sb.ToString()), (o, args) => Dispatcher.BeginInvoke(() => MessageBox.Show(args.Exception.Message)));
             }
             catch (Exception ex)
             {
@@ -85,7 +85,7 @@ namespace DocRename
             context.Load(files);
             // The list, its root folder and its files load in one round trip; the Rename button
             // uses folder and files.
-            context.ExecuteQueryAsync((o, args) => Dispatcher.BeginInvoke(() => textBox3.Text = string.Format("Search/Replace in {0}", searchList.Title)), (o, args) => { });
+            context.ExecuteQueryAsync((o, args) => Dispatcher.BeginInvoke(() => textBox3.Text = string.Format("Search/Replace in {0}", searchList.Title)), (o, args) => Dispatcher.BeginInvoke(() => MessageBox.Show(args.Exception.Message)));
         }
     }
 }

@@ -54,6 +54,7 @@ public class DocRenameTests
         var nl = Environment.NewLine;
         Assert.Equal($"Moved: draft-2.txt to final-2.txt{nl}Moved: Draft-1.txt to final-1.txt{nl}(refresh your list){nl}", Open("Docs", "draft", "final").textBox3.Text);
         Assert.Equal("Search/Replace in Docs", Open("Docs", "notes", "final-1").textBox3.Text);
+        Assert.Contains("final-1.txt' already exists", output.ToString());
         Assert.Equal(new[] { "final-1.txt", "final-2.txt", "notes.txt" }, Directory.GetFiles(docs).Select(Path.GetFileName).Order());
         Assert.Equal("Draft-1.txt", System.IO.File.ReadAllText(Path.Combine(docs, "final-1.txt")));
     }
