@@ -27,12 +27,12 @@ namespace DocRename
         {
             var formula = textBox1.Text;
             var replacement = textBox2.Text;
-            // ExplicitCapture makes only named groups capture, so a replacement like $1 does not
-            // refer to plain parentheses; matching ignores case.
-            var pattern = new Regex(formula, RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
             var sb = new StringBuilder();
             try
             {
+                // ExplicitCapture makes only named groups capture, so a replacement like $1 does not
+                // refer to plain parentheses; matching ignores case.
+                var pattern = new Regex(formula, RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
                 // each file in the list's root folder
                 for (int i = files.Count - 1; i >= 0; i--)
                 {

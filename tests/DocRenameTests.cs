@@ -60,10 +60,11 @@ public class DocRenameTests
     }
 
     [Fact]
-    public void InvalidPatternIsReportedToThePage()
+    public void UnhandledErrorIsReportedToThePage()
     {
-        Assert.Equal("Search/Replace in Docs", Open("Docs", "(", "x").textBox3.Text);
-        Assert.StartsWith("Script error: Unhandled Error in Silverlight Application Invalid pattern '('", output.ToString());
-        Assert.Contains("at DocRename.MainPage.button1_Click", output.ToString());
+        Open("Docs");
+        HtmlPage.Window.Eval("ctx.listName = 'Docs'");
+        new App().Start();
+        Assert.StartsWith("Script error: Unhandled Error in Silverlight Application Unrecognized Guid format.", output.ToString());
     }
 }
